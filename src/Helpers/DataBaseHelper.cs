@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CommonLib;
-using CommonLib.Function;
-using DataAccess.DAL;
 using DataAccess.Entities;
 using SubSonic.DataProviders;
 
