@@ -6,6 +6,7 @@ using System.Data.Common;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using SubSonic.Query;
 
 namespace DataAccess.Entities
@@ -100,6 +101,32 @@ namespace DataAccess.Entities
         {
             new Delete<T>(new ROTOR_DB_dboDB().Provider).Where("Id").IsEqualTo(Id).Execute();
             _stored = null;
+        }
+
+        /// <summary>
+        /// The row of the given id, kept in cache while its id stays the same; null for no id.
+        /// </summary>
+        protected static TEntity Load<TEntity>(ref TEntity cache, long? id) where TEntity : EntityBase<TEntity>, new()
+        {
+            if (id == null)
+                return null;
+            if (cache == null || cache.Id != id)
+                cache = EntityBase<TEntity>.SingleOrDefault(o => o.Id == id);
+            return cache;
+        }
+
+        /// <summary>
+        /// Two objects of the same stored row are equal; an unsaved one equals only itself.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            var other = obj as T;
+            return other != null && (ReferenceEquals(this, other) || (!IsNew() && !other.IsNew() && Id == other.Id));
+        }
+
+        public override int GetHashCode()
+        {
+            return IsNew() ? RuntimeHelpers.GetHashCode(this) : Id.GetHashCode();
         }
 
         public static IList<T> Find(Expression<Func<T, bool>> expression)

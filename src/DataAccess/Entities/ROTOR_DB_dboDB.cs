@@ -34,6 +34,36 @@ namespace DataAccess.Entities
         {
             get { return new DeviceTaskMethodicPositionsDefinition(); }
         }
+
+        public SampleOrdersDefinition SampleOrdersDef
+        {
+            get { return new SampleOrdersDefinition(); }
+        }
+
+        public MethodicsDefinition MethodicsDef
+        {
+            get { return new MethodicsDefinition(); }
+        }
+
+        public MethodicCompatibilitiesDefinition MethodicCompatibilitiesDef
+        {
+            get { return new MethodicCompatibilitiesDefinition(); }
+        }
+
+        public AnalisysTemplatesDefinition AnalisysTemplatesDef
+        {
+            get { return new AnalisysTemplatesDefinition(); }
+        }
+
+        public BiomaterialsDefinition BiomaterialsDef
+        {
+            get { return new BiomaterialsDefinition(); }
+        }
+
+        public MethodicBiomaterialsDefinition MethodicBiomaterialsDef
+        {
+            get { return new MethodicBiomaterialsDefinition(); }
+        }
     }
 
     public class DatabaseInfo
@@ -45,7 +75,7 @@ namespace DataAccess.Entities
     {
         public IColumn IdOrder
         {
-            get { return new DatabaseColumn(SampleResultsTable.TableName, SampleResultsTable.IdOrderColumn); }
+            get { return new DatabaseColumn("SampleResults", "IdOrder"); }
         }
     }
 
@@ -53,7 +83,7 @@ namespace DataAccess.Entities
     {
         public IColumn IdResult
         {
-            get { return new DatabaseColumn(SampleResultSetsTable.TableName, SampleResultSetsTable.IdResultColumn); }
+            get { return new DatabaseColumn("SampleResultSets", "IdResult"); }
         }
     }
 
@@ -61,7 +91,70 @@ namespace DataAccess.Entities
     {
         public IColumn IdSample
         {
-            get { return new DatabaseColumn(DeviceTaskMethodicPositionsTable.TableName, DeviceTaskMethodicPositionsTable.IdSampleColumn); }
+            get { return new DatabaseColumn("DeviceTaskMethodicPositions", "IdSample"); }
+        }
+    }
+
+    public class SampleOrdersDefinition
+    {
+        public IColumn IdSample
+        {
+            get { return new DatabaseColumn("SampleOrders", "IdSample"); }
+        }
+    }
+
+    public class MethodicsDefinition
+    {
+        public IColumn IdCompatibility
+        {
+            get { return new DatabaseColumn("Methodics", "IdCompatibility"); }
+        }
+
+        public IColumn Status
+        {
+            get { return new DatabaseColumn("Methodics", "Status"); }
+        }
+    }
+
+    public class MethodicCompatibilitiesDefinition
+    {
+        public IColumn Id
+        {
+            get { return new DatabaseColumn("MethodicCompatibilities", "Id"); }
+        }
+
+        public IColumn IdAnalisysTemplate
+        {
+            get { return new DatabaseColumn("MethodicCompatibilities", "IdAnalisysTemplate"); }
+        }
+    }
+
+    public class AnalisysTemplatesDefinition
+    {
+        public IColumn Id
+        {
+            get { return new DatabaseColumn("AnalisysTemplates", "Id"); }
+        }
+
+        public IColumn DeviceModelName
+        {
+            get { return new DatabaseColumn("AnalisysTemplates", "DeviceModelName"); }
+        }
+    }
+
+    public class BiomaterialsDefinition
+    {
+        public IColumn Id
+        {
+            get { return new DatabaseColumn("Biomaterials", "Id"); }
+        }
+    }
+
+    public class MethodicBiomaterialsDefinition
+    {
+        public IColumn IdBiomaterial
+        {
+            get { return new DatabaseColumn("MethodicBiomaterials", "IdBiomaterial"); }
         }
     }
 }

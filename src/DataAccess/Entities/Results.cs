@@ -9,6 +9,8 @@ namespace DataAccess.Entities
 
         public long IdTaskMethodic { get; set; }
 
+        public long IdTask { get; set; }
+
         public int ResultStatus { get; set; }
     }
 
@@ -17,6 +19,7 @@ namespace DataAccess.Entities
         public const string TableName = "SampleResults";
         public const string IdColumn = "Id";
         public const string IdOrderColumn = "IdOrder";
+        public const string ResultStatusColumn = "ResultStatus";
     }
 
     [Table(SampleResultSetsTable.TableName)]
