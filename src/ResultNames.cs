@@ -2,29 +2,31 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using DataAccess;
-using DataAccess.Entity;
 using MethodicDescriptionLib;
-using CommonLib.Devices;
 
 namespace DeviceHighDriverLib
 {
     /// <summary>
-    /// Holds the label strings for one measurement run's results; all properties are settable and
-    /// start null until assigned.
+    /// The keys of a run's values (a channel's Values and the run's RunValues); each key is its
+    /// own name.
     /// </summary>
     public class ResultNames
     {
-        public string FluorescenceValues { get; set; }
+        public const string FluorescenceValues = "FluorescenceValues";
 
-        public string Ct { get; set; }
+        public const string Ct = "Ct";
 
         /// <summary>
-        /// Keep the spelling Threashold, since other code binds to this property name.
+        /// Keep the spelling Threashold, since stored runs use this key.
         /// </summary>
-        public string Threashold { get; set; }
+        public const string Threashold = "Threashold";
 
-        public string Estimation { get; set; }
+        public const string Estimation = "Estimation";
 
-        public string OriginalEstimation { get; set; }
+        public const string OriginalEstimation = "OriginalEstimation";
+
+        public const string EstimationDescription = "EstimationDescription";
+
+        public const string IsDataUnreliable = "IsDataUnreliable";
     }
 }

@@ -19,7 +19,8 @@ CREATE TABLE SampleOrders (Id bigserial PRIMARY KEY, IdSample bigint NOT NULL, I
     IdTaskMethodic bigint, Status integer NOT NULL DEFAULT 0, Reason integer);
 CREATE TABLE SampleResults (Id bigserial PRIMARY KEY, IdOrder bigint NOT NULL, IdTaskMethodic bigint NOT NULL,
     IdTask bigint NOT NULL DEFAULT 0, ResultStatus integer NOT NULL DEFAULT 0);
-CREATE TABLE SampleResultSets (Id bigserial PRIMARY KEY, IdResult bigint NOT NULL);
+CREATE TABLE SampleResultSets (Id bigserial PRIMARY KEY, IdResult bigint NOT NULL, ChannelName text,
+    Ct double precision, Estimation integer NOT NULL DEFAULT 0);
 CREATE TABLE RunResults (Id bigserial PRIMARY KEY, IdTaskMethodic bigint NOT NULL);
 CREATE TABLE RunResultSets (Id bigserial PRIMARY KEY, IdResult bigint NOT NULL);
 CREATE TABLE ResultFunctionParameterValues (Id bigserial PRIMARY KEY, IdSample bigint NOT NULL,

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Linq.Expressions;
 using DataAccess.Entities;
 
 namespace DeviceHighDriverLib.Helpers
@@ -102,12 +103,8 @@ namespace DeviceHighDriverLib.Helpers
         /// </summary>
         public static void SetSourceDataDirty(DeviceTask task)
         {
-            long id = task.Id;
-            new SubSonic.Query.Update<DeviceTask>(new ROTOR_DB_dboDB().Provider)
-                .Set(o => o.IsSourceDataDirty == true)
-                .Where(o => o.Id == id)
-                .Execute();
             task.IsSourceDataDirty = true;
+            StoreMark(task, o => o.IsSourceDataDirty == true);
         }
 
         /// <summary>
@@ -115,12 +112,20 @@ namespace DeviceHighDriverLib.Helpers
         /// </summary>
         public static void SetSourceResultsDirty(DeviceTask task)
         {
+            task.IsSourceResultsDirty = true;
+            StoreMark(task, o => o.IsSourceResultsDirty == true);
+        }
+
+        /// <summary>
+        /// Stores one mark of the task (o => o.Mark == value) and leaves its other columns alone.
+        /// </summary>
+        private static void StoreMark(DeviceTask task, Expression<Func<DeviceTask, bool>> setting)
+        {
             long id = task.Id;
             new SubSonic.Query.Update<DeviceTask>(new ROTOR_DB_dboDB().Provider)
-                .Set(o => o.IsSourceResultsDirty == true)
+                .Set(setting)
                 .Where(o => o.Id == id)
                 .Execute();
-            task.IsSourceResultsDirty = true;
         }
     }
 }

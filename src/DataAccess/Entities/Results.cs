@@ -22,10 +22,22 @@ namespace DataAccess.Entities
         public const string ResultStatusColumn = "ResultStatus";
     }
 
+    /// <summary>
+    /// A sample result's values in one channel.
+    /// </summary>
     [Table(SampleResultSetsTable.TableName)]
     public class SampleResultSet : EntityBase<SampleResultSet>
     {
         public long IdResult { get; set; }
+
+        public string ChannelName { get; set; }
+
+        public double? Ct { get; set; }
+
+        /// <summary>
+        /// A <see cref="CalculationLib.CurveEstimation"/> value.
+        /// </summary>
+        public int Estimation { get; set; }
     }
 
     public static class SampleResultSetsTable

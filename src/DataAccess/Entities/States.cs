@@ -33,10 +33,11 @@ namespace DataAccess.Entities
     }
 
     /// <summary>
-    /// Values of <see cref="SampleResult.ResultStatus"/> for checked results.
+    /// Values of <see cref="SampleResult.ResultStatus"/>: calculated, and checked.
     /// </summary>
     public static class SampleResultStatuses
     {
+        public const int Calculated = 4;
         public const int Ready = 5;
         public const int WarningTheNumberOfReactions = 6;
         public const int ErrorTheNumberOfReactions = 7;
