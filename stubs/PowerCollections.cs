@@ -1,5 +1,5 @@
 // Replacement of Wintellect.PowerCollections, which no package registry serves here: only the
-// Pair and Set members that the library calls.
+// Pair, Triple and Set members that the library calls.
 using System.Collections.Generic;
 
 namespace Wintellect.PowerCollections
@@ -13,6 +13,20 @@ namespace Wintellect.PowerCollections
         {
             First = first;
             Second = second;
+        }
+    }
+
+    public struct Triple<TFirst, TSecond, TThird>
+    {
+        public TFirst First;
+        public TSecond Second;
+        public TThird Third;
+
+        public Triple(TFirst first, TSecond second, TThird third)
+        {
+            First = first;
+            Second = second;
+            Third = third;
         }
     }
 

@@ -232,7 +232,7 @@ namespace DeviceHighDriverLib.TaskRegistration
 
 		private bool CanSave()
 		{
-			if (Step == Steps.SelectSample)
+			if (Step == Steps.Prepare)
 				return false;
 			if (CanSelectPositions == false)
 				return false;
@@ -254,11 +254,13 @@ namespace DeviceHighDriverLib.TaskRegistration
         private void EditComment()
 		{
 			Task.Comment = EditBoxBase<EditBoxView>.ShowWithTitle(TaskRegistrationBaseRes.EditCommentsText, EditBoxMode.Text, Task.Comment);
+			OnPropertyChanged(o => o.Task);
 		}
 
 		private void EditName()
 		{
 			Task.Name = EditBoxBase<EditBoxView>.ShowWithTitle(TaskRegistrationBaseRes.TaskNameText, EditBoxMode.Line, Task.Name);
+			OnPropertyChanged(o => o.Task);
 		}
 
 		private void EditEmail()
@@ -595,7 +597,6 @@ namespace DeviceHighDriverLib.TaskRegistration
 
 				if (reagent == reagents.Last())
 					lastPosition = markModel;
-				(MethodicSamples.ItemsProvider as MethodicSamplesProvider).MinusItems.Add(reagent.Id);
 			}
 
 			UpdateMethodicReagentsStatus(SelectedTaskMethodic);

@@ -4,59 +4,38 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Windows;
-using DataAccess.ContextMenus;
 using DataAccess.Entities;
 using DataAccess.Enums;
-using DataAccess.Helpers;
 using DataAccess.Providers;
-using ControlLibrary.Graphics;
-using Constants = CommonLib.Tasks.Constants;
-using DeviceDriverLib.Utils;
 using ControlLibrary.Popups;
 using ControlLibrary.Popups.MessageBox;
 using DataAccess;
 using CommonLib;
-using DeviceDriverLib.OpenXmlParser;
 using CalculationLib;
 using System.Windows.Documents;
 using DeviceDriverLib;
-using ControlLibrary.Popups.LabeledEditBox;
-using DeviceHighDriverLib.LogModels;
-using DeviceHighDriverLib.Devices;
-using DataAccess.LogReports;
 using System.Windows.Controls;
 using System.Text;
-using DataAccess.Protocol;
 using System.Xml.Linq;
 using MethodicDescriptionLib;
 using DeviceHighDriverLib.Properties;
 using DeviceHighDriverLib.Helpers;
 using Utilities.MVVM;
-using CommonLib.Models;
-using WPFControlLibrary.Converters;
 using System.Windows.Input;
-using ControlLibrary.Interfaces;
-using Utilities;
 using Wintellect.PowerCollections;
-using DataAccess.Working;
 using System.Data;
 using DataAccess.Providers;
 using System.Windows;
 using System.Windows.Controls;
 using DataAccess.Entities;
 using DataAccess.Enums;
-using DataAccess.Helpers;
 using DataAccess.Providers;
-using DataAccess.Working;
 using DeviceDriverLib;
-using DeviceHighDriverLib.Devices;
 using Utilities.MVVM;
 using System.Windows.Input;
 using ControlLibrary.Popups.MessageBox;
 using MethodicDescriptionLib;
 using DeviceHighDriverLib.Helpers;
-using ControlLibrary.Graphics;
-using ControlLibrary.Graphics.SheetElements;
 
 #endregion
 
@@ -98,9 +77,9 @@ namespace DeviceHighDriverLib.TaskRegistration
                 deletedPositions = deletedPositions.Except(noDeletedPositions).ToArray();
             }
             long[] samPosIds = deletedPositions.Select(o => o.Id).ToArray();
-            // Each pair is a sample id and a position id. IdSample.Value assumes every remaining
-            // position has a sample id set.
-            var samplePositions = deletedPositions.Select(o => new Pair<long, long>(o.DeviceTaskMethodicPosition.IdSample.Value, o.Id)).ToArray();
+            // Each pair is a sample id and its task methodic id. IdSample.Value assumes every
+            // remaining position has a sample id set.
+            var samplePositions = deletedPositions.Select(o => new Pair<long, long>(o.DeviceTaskMethodicPosition.IdSample.Value, o.DeviceTaskMethodicPosition.IdTaskMethodic)).ToArray();
             var deletedSampleIds =
                 DataBaseHelper.DeleteOrderOnPositionsAndCheckSamples(samPosIds,
                                                                      samplePositions);
@@ -108,7 +87,9 @@ namespace DeviceHighDriverLib.TaskRegistration
             // Удаление пробирок
 
 
-            var deletedSampleEntity = deletedPositions.Select(o => o.DeviceTaskMethodicPosition.Sample).Where(o => deletedSampleIds.Contains(o.Id)).ToArray();
+            // The helper yields the samples that still stand on other positions; only the others
+            // are deleted.
+            var deletedSampleEntity = deletedPositions.Select(o => o.DeviceTaskMethodicPosition.Sample).Where(o => !deletedSampleIds.Contains(o.Id)).ToArray();
             foreach (var sample in deletedSampleEntity)
             {
                 sample.Delete();

@@ -8,18 +8,11 @@ using System.Windows.Input;
 
 using DataAccess;
 using DataAccess.Entities;
-using Utilities.Extension;
 using Utilities.MVVM;
 using CommonLib;
 using DataAccess.Enums;
-using Settings;
-using ControlLibrary;
 using DataAccess.Providers;
-using WPFToolkit.Control;
-using AppSecurity.Service;
 using CalculationLib;
-using Utilities.Exceptions;
-using Utilities.Base;
 using MethodicDescriptionLib;
 using Utilities.DataVirtualization;
 

@@ -8,7 +8,6 @@ using Utilities.Converters;
 using DataAccess.Entities;
 using System.Linq.Expressions;
 using Expression = System.Linq.Expressions.Expression;
-using SubSonic;
 using SubSonic.Query;
 using System.Linq;
 using DataAccess;
@@ -18,12 +17,9 @@ using DataAccess.Enums;
 using CalculationLib;
 using System.Windows.Media;
 using ControlLibrary.Popups;
-using RotorLibrary.CommonControls;
 using System.Windows.Controls;
-using ControlLibrary.Helpers;
 using DeviceHighDriverLib.CommonControls;
 using DeviceHighDriverLib.Helpers;
-using ControlLibrary.Helpers.WorkingArea;
 
 namespace DeviceHighDriverLib.TaskRegistration
 {

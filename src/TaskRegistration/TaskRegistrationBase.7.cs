@@ -9,10 +9,7 @@ using Utilities.MVVM;
 using DataAccess.Entities;
 using DeviceDriverLib;
 using System.Windows.Documents;
-using Utilities.Extension;
 using Wintellect.PowerCollections;
-using DataAccess.OptionsConfiguration;
-using Utilities;
 using CalculationLib;
 using System.ComponentModel;
 using Utilities.Converters;
@@ -20,17 +17,10 @@ using MethodicDescriptionLib;
 using System.Text;
 using DataAccess.Enums;
 using DataAccess;
-using ICSharpCode.SharpZipLib.Zip;
 using System.Text.RegularExpressions;
-using SubSonic.SqlGeneration.Schema;
-using Utilities.Validation;
-using DataAccess.Import;
 using System.Collections.ObjectModel;
-using DataAccess.Enums.UserSettings;
-using Microsoft.Reporting.WinForms;
 using DeviceTaskDescriptionLib;
 using DeviceHighDriverLib.TaskRegistration;
-using SubSonic;
 
 namespace DeviceHighDriverLib.TaskRegistration
 {
@@ -262,6 +252,19 @@ namespace DeviceHighDriverLib.TaskRegistration
 				PropertyChanged(this, new PropertyChangedEventArgs("BiomaterialName"));
 			}
 
+			/// <summary>
+			/// The id of the position's row.
+			/// </summary>
+			public long Id
+			{
+				get { return DeviceTaskMethodicPosition.Id; }
+			}
+
+			public long? IdSample
+			{
+				get { return DeviceTaskMethodicPosition.IdSample; }
+			}
+
 			public void NotifyPropertyChanged(string propertyName)
 			{
 				PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
@@ -314,25 +317,6 @@ namespace DeviceHighDriverLib.TaskRegistration
 			None,		// No changes
 			General,	// General form changes (name, group, dead volume, etc)
 			Color		// Group Color
-		}
-
-		/// <summary>
-		/// Possible steps of registration of a typified plan.
-		/// </summary>
-		public enum Steps
-		{
-			/// <summary>
-			/// The plan will contain a single unit
-			/// </summary>
-			UnitSelection,
-			/// <summary>
-			/// The plan may contain every device unit, but will be restricted by the methodics present
-			/// </summary>
-			CompatibilityGroupSelection,
-			/// <summary>
-			/// Registration of the typified plan itself (assigning methodics to locations)
-			/// </summary>
-			PositionRegistration
 		}
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Text;
 using System.Windows;
 using ControlLibrary.Popups.MessageBox;
@@ -13,12 +14,8 @@ using System.Data;
 using DeviceHighDriverLib.CommonControls;
 using DeviceHighDriverLib.Helpers;
 using SubSonic.Query;
-using Utilities;
 using Utilities.DataVirtualization;
 using Utilities.MVVM;
-using Utilities.Reports;
-using Utilities.ReportsNew;
-using Utilities.UOW;
 
 namespace DeviceHighDriverLib.TaskRegistration
 {
@@ -31,6 +28,17 @@ namespace DeviceHighDriverLib.TaskRegistration
       where T : FrameworkElement, new()
   {
     public DeviceTask Task { get; set; }
+    /// <summary>
+    /// Получить текущего пользователя.
+    /// </summary>
+    protected string UserInfo { get { return DataAccess.Environment.UserInfo; } }
+    /// <summary>
+    /// Raises PropertyChanged for the member of this class that the expression reads.
+    /// </summary>
+    protected void OnPropertyChanged(Expression<Func<TaskRegistrationBase<T>, object>> property)
+    {
+      OnPropertyChanged<TaskRegistrationBase<T>>(property);
+    }
     /// <summary>
     /// Получить, находится ли регистрация заявок в режиме просмотра (без возможности редактирования).
     /// </summary>

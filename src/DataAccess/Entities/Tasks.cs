@@ -220,11 +220,11 @@ namespace DataAccess.Entities
         public string Color { get; set; }
 
         /// <summary>
-        /// The methodic of the position's task methodic.
+        /// The methodic of the position's reaction mix, else of its task methodic.
         /// </summary>
         public long IdMethodic
         {
-            get { return Load(ref _taskMethodic, IdTaskMethodic).IdMethodic; }
+            get { return ReactionMix != null ? ReactionMix.IdMethodic : Load(ref _taskMethodic, IdTaskMethodic).IdMethodic; }
         }
 
         public Sample Sample
