@@ -30,7 +30,7 @@ namespace DeviceHighDriverLib.Tests
         {
             var methodic = Saved(new DeviceTaskMethodic());
             var otherMethodic = Saved(new DeviceTaskMethodic());
-            long sample1 = methodic.Id * 10 + 1, sample2 = methodic.Id * 10 + 2;
+            long sample1 = Saved(new Sample()).Id, sample2 = Saved(new Sample()).Id;
             var order1 = Saved(new SampleOrder { IdSample = sample1, IdTaskMethodic = methodic.Id });
             var order2 = Saved(new SampleOrder { IdSample = sample2, IdTaskMethodic = methodic.Id });
             var otherOrder = Saved(new SampleOrder { IdSample = sample1, IdTaskMethodic = otherMethodic.Id });

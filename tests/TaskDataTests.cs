@@ -85,9 +85,9 @@ namespace DeviceHighDriverLib.Tests
         [Fact]
         public void DeleteDeviceTaskMethodicFileResults_DeletesOnlyTheMethodicsFiles()
         {
-            var methodic = Saved(new DeviceTaskMethodic { IdTask = 7 });
-            string own = Path.Combine(DeviceTaskManager.ResultsPath, "7_" + methodic.Id + "_run.xml");
-            string other = Path.Combine(DeviceTaskManager.ResultsPath, "7_" + (methodic.Id + 1000) + "_run.xml");
+            var methodic = Saved(new DeviceTaskMethodic { Task = Saved(new DeviceTask()) });
+            string own = Path.Combine(DeviceTaskManager.ResultsPath, methodic.IdTask + "_" + methodic.Id + "_run.xml");
+            string other = Path.Combine(DeviceTaskManager.ResultsPath, methodic.IdTask + "_" + (methodic.Id + 1000) + "_run.xml");
             string settings = DeviceTaskManager.GetUserProcSettingsFilePath(methodic);
             foreach (string file in new[] { own, other, settings })
                 File.WriteAllText(file, "x");

@@ -11,7 +11,8 @@ CREATE TABLE DeviceTaskMethodics (Id bigserial PRIMARY KEY, IdTask bigint NOT NU
     IsNeedToRecalculateProcessedResults boolean NOT NULL DEFAULT false);
 CREATE TABLE DeviceTaskMethodicPositions (Id bigserial PRIMARY KEY, IdTaskMethodic bigint NOT NULL,
     IdSample bigint, IdReagentRepeat bigint, IdReactionMix bigint, PositionNum integer NOT NULL DEFAULT 0,
-    PositionOrder integer NOT NULL DEFAULT 0, Color text);
+    PositionOrder integer NOT NULL DEFAULT 0, Color text, RowIndex integer NOT NULL DEFAULT 0,
+    ColumnIndex integer NOT NULL DEFAULT 0);
 CREATE TABLE ReagentRepeats (Id bigserial PRIMARY KEY, IdReagent bigint NOT NULL);
 CREATE TABLE CalibrationTaskMethodics (Id bigserial PRIMARY KEY, IdTaskMethodic bigint NOT NULL, IdSerie bigint,
     IdDevice bigint);

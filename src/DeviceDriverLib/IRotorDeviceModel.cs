@@ -38,6 +38,11 @@ namespace DeviceDriverLib
         /// Writes the task in the device's own file format.
         /// </summary>
         void ExportTaskInDeviceFormat(DeviceTask task);
+
+        /// <summary>
+        /// The name shown for a channel of the device's run data (e.g. the dye of "1").
+        /// </summary>
+        string GetChannelNameByDesignation(string designation);
     }
 
     /// <summary>
@@ -51,5 +56,12 @@ namespace DeviceDriverLib
         /// The number of positions.
         /// </summary>
         public int Capacity { get; set; }
+
+        /// <summary>
+        /// A plate's rows and columns; positions are numbered row by row.
+        /// </summary>
+        public int RowCount { get; set; }
+
+        public int ColumnCount { get; set; }
     }
 }

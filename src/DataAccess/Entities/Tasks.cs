@@ -217,6 +217,13 @@ namespace DataAccess.Entities
 
         public int PositionOrder { get; set; }
 
+        /// <summary>
+        /// A plate position's row and column.
+        /// </summary>
+        public int RowIndex { get; set; }
+
+        public int ColumnIndex { get; set; }
+
         public string Color { get; set; }
 
         /// <summary>
