@@ -49,6 +49,17 @@ namespace DeviceHighDriverLib.Helpers
         }
 
         /// <summary>
+        /// Opens a task methodic's calculated run and the task's measured data, which
+        /// GetGraphResults shows.
+        /// </summary>
+        public static RunInfo OpenResults(DeviceTaskMethodic taskMethodic, out RunInfo sourceRunInfo)
+        {
+            _lastTaskId = taskMethodic.IdTask;
+            sourceRunInfo = RunInfo.Load(GetSourceFilePath(taskMethodic.Task));
+            return RunInfo.Load(GetResultFilePath(taskMethodic));
+        }
+
+        /// <summary>
         /// Writes the task's copy of the measured data again for its current positions. Without
         /// measured data there is nothing to write.
         /// </summary>

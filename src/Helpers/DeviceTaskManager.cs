@@ -10,11 +10,8 @@ using DataAccess.Entities;
 using CalculationLib;
 using DeviceDriverLib;
 using Utilities.MVVM;
-using ControlLibrary;
 using ControlLibrary.Popups;
-using DeviceHighDriverLib.SampleResults;
 using DeviceTaskDescriptionLib;
-using DeviceTaskDescriptionLib.ExportImport;
 using DeviceHighDriverLib.CommonControls.GraphResults;
 using System.Windows.Media;
 using CommonLib;
@@ -160,8 +157,8 @@ namespace DeviceHighDriverLib.Helpers
                             MessageBoxButton.OK, MessageBoxImage.Hand);
 
                         ProgressBarDialog.Show();
-                        // delete files
-                        foreach (string fileToDelete in Directory.GetFiles(ResultsPath).Where(o => o.Contains(_lastTaskId + "_")))
+                        // delete the task's files, whose names start with its id and "_"
+                        foreach (string fileToDelete in Directory.GetFiles(ResultsPath).Where(o => Path.GetFileName(o).StartsWith(_lastTaskId + "_")))
                         {
                             File.Delete(System.IO.Path.Combine(ResultsPath, fileToDelete));
                         }
