@@ -2,8 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using DataAccess.Entities;
+using DataAccess.Enums;
 using DataAccess.Providers;
 using DeviceHighDriverLib.Helpers;
+using MethodicDescriptionLib;
+using Utilities.Converters;
 using Utilities.DataVirtualization;
 using Xunit;
 
@@ -96,6 +99,14 @@ namespace DeviceHighDriverLib.Tests
 
             Assert.False(File.Exists(own) || File.Exists(settings));
             Assert.True(File.Exists(other));
+        }
+
+        [Fact]
+        public void EnumConverters_GiveTheDisplayTextOfAValueOrOfItsNumber()
+        {
+            Assert.Equal("Реагентов достаточно",
+                BasicEnumConverter<ReagentsStateEnumConverter, ReagentsState>.Convert(ReagentsState.Enough));
+            Assert.Equal("калибратор", new E_ReagentTypeTypeConverter().ConvertTo((int)E_ReagentType.Reference, typeof(string)));
         }
 
         [Fact]

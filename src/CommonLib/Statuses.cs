@@ -14,6 +14,6 @@ namespace CommonLib
     /// </summary>
     public enum SampleStatus
     {
-        Enqueued = 1
+        Enqueued = 0
     }
 }
