@@ -9,6 +9,11 @@ namespace DeviceHighDriverLib.Tests
 {
     public class CalculationParametersTests
     {
+        public CalculationParametersTests()
+        {
+            TestResultsFolder.Use();
+        }
+
         private static CalculationParameters Make()
         {
             return new CalculationParameters

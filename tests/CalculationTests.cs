@@ -19,6 +19,7 @@ namespace DeviceHighDriverLib.Tests
 
         public CalculationTests()
         {
+            TestResultsFolder.Use();
             task = new DeviceTask { Name = "calculation" };
             task.Save();
             measured = Methodic(1, 2);

@@ -17,6 +17,11 @@ namespace DeviceHighDriverLib.Tests
     /// </summary>
     public class TaskDataTests
     {
+        public TaskDataTests()
+        {
+            TestResultsFolder.Use();
+        }
+
         private static T Saved<T>(T entity) where T : EntityBase<T>, new()
         {
             entity.Save();
