@@ -79,6 +79,19 @@ namespace DeviceHighDriverLib.Tests
         }
 
         [Fact]
+        public void MethodicSamplesProvider_LeavesOutSamplesThatItsFilterRejects()
+        {
+            var methodic = Saved(new Methodic());
+            var recent = Saved(new Sample { Number = "1" });
+            var old = Saved(new Sample { Number = "2", CreatedOn = DateTime.Now.AddYears(-1) });
+            foreach (var sample in new[] { recent, old })
+                Saved(new SampleOrder { IdSample = sample.Id, IdMethodic = methodic.Id });
+            var provider = new MethodicSamplesProvider { MethodicId = methodic.Id, Filter = o => o.CreatedOn >= DateTime.Today.AddDays(-1) };
+
+            Assert.Equal(new[] { recent }, new VirtualizingCollection<Sample>(provider).ToArray());
+        }
+
+        [Fact]
         public void IsSampleExist_FindsAnotherSampleWithTheSameIdentifierInTheTimeWindow()
         {
             string number = Guid.NewGuid().ToString("N");

@@ -165,6 +165,7 @@ namespace DeviceHighDriverLib.TaskRegistration {
             SamplesShowFromDate = DateTime.Today.AddHours(-DeviceTaskManager.OldSamplesIgnoreLastHours);
             SamplesShowToDate = DateTime.Today;
             SampleSearchExpression = o => o.CreatedOn >= SamplesShowFromDate && o.CreatedOn <= SamplesShowToDate.AddDays(1d);
+            sampleProvider.Filter = SampleSearchExpression;
 
             CanChangeGeneralData = true;
             // Resets the DataContext to null before assigning it, so bindings refresh even when

@@ -852,7 +852,11 @@ namespace DeviceHighDriverLib.TaskRegistration
     public int SimplifiedInputModeStartIndex
     {
       get { return simplifiedInputModeStartIndex; }
-      set { simplifiedInputModeStartIndex = value; }
+      set
+      {
+        simplifiedInputModeStartIndex = value;
+        OnPropertyChanged(o => SimplifiedInputModeStartIndex);
+      }
     }
     public string SimplifiedInputModePrefix
     {
@@ -941,7 +945,55 @@ namespace DeviceHighDriverLib.TaskRegistration
         return new RelayCommand<SampleId>(o => CreatedSample =
           Sample.Find(s => s.Prefix == o.Prefix && s.Number == o.Id && s.Suffix == o.Suffix).FirstOrDefault()
           ?? new Sample { Prefix = o.Prefix, Number = o.Id, Suffix = o.Suffix },
-          o => SelectedTaskMethodic != null && o != null && !string.IsNullOrEmpty(o.Id));
+          o => !IsReadOnly && SelectedTaskMethodic != null && o != null && !string.IsNullOrEmpty(o.Id));
+      }
+    }
+
+    /// <summary>
+    /// Получить команду удаления методик с отмеченных позиций.
+    /// </summary>
+    public ObjectRelayCommand ClearSelectedPositionsCommand
+    {
+      get
+      {
+        return new ObjectRelayCommand(o =>
+        {
+          if (MessageDialog.AskQuestion(PlateSupport.PlateRegistrationRes.ConfirmClearSelectedPositionsMessage, TaskRegistrationBaseRes.WarningWord))
+          {
+            DeleteSelected();
+          }
+        }, o => CanClearTaskSelectedPositions());
+      }
+    }
+
+    /// <summary>
+    /// Получить команду переименования пробы в отмеченной позиции.
+    /// </summary>
+    public ObjectRelayCommand RenameSampleCommand
+    {
+      get
+      {
+        return new ObjectRelayCommand(o => RenameSample(SelectedPositions[0]),
+          o => SelectedPositions.Count == 1 && SelectedPositions[0].DeviceTaskMethodicPosition.IdSample.HasValue);
+      }
+    }
+
+    /// <summary>
+    /// Shows the rename dialog: OK saves the new identifier, Cancel puts back the saved one.
+    /// </summary>
+    void RenameSample(Position position)
+    {
+      var dialog = new PlateSupport.vmSampleRename(position, () => !position.IsError);
+      PopupDialog.ShowMinimized(dialog);
+      if (dialog.IsConfirmed)
+      {
+        SaveSampleData(position);
+      }
+      else
+      {
+        position.Prefix = position.RealPrefix;
+        position.Number = position.RealNumber;
+        position.Suffix = position.RealSuffix;
       }
     }
 

@@ -19,7 +19,8 @@ namespace DataAccess.Providers
     /// <summary>
     /// The samples that can be placed for a methodic: those with an order for it that no task
     /// methodic holds, or that <see cref="TaskMethodicId"/> holds, less <see cref="MinusItems"/>
-    /// (already placed) and filtered by <see cref="SearchExpression"/>; in order of their ids.
+    /// (already placed), filtered by <see cref="SearchExpression"/> and <see cref="Filter"/>; in
+    /// order of their ids.
     /// </summary>
     public class MethodicSamplesProvider : IItemsProvider<Sample>, IMinusItemsProvider
     {
@@ -39,6 +40,11 @@ namespace DataAccess.Providers
 
         public Expression<Func<Sample, bool>> SearchExpression { get; set; }
 
+        /// <summary>
+        /// The samples that are shown, applied to the fetched samples; null for all.
+        /// </summary>
+        public Func<Sample, bool> Filter { get; set; }
+
         private List<Sample> GetSamples()
         {
             if (MethodicId == -1)
@@ -52,7 +58,7 @@ namespace DataAccess.Providers
             SqlQuery query = new Select(provider).From<Sample>().Where(SamplesTable.IdColumn).In(orderedSamples);
             if (SearchExpression != null)
                 query = query.Where(SearchExpression);
-            return query.ExecuteTypedList<Sample>().Where(o => !MinusItems.Contains(o.Id)).OrderBy(o => o.Id).ToList();
+            return query.ExecuteTypedList<Sample>().Where(o => !MinusItems.Contains(o.Id) && (Filter == null || Filter(o))).OrderBy(o => o.Id).ToList();
         }
 
         public int FetchCount()
