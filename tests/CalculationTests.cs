@@ -107,6 +107,24 @@ namespace DeviceHighDriverLib.Tests
             Assert.Empty(calculated.Intersect(SampleResult.Find(o => o.IdTask == idTask).Select(o => o.Id)));
         }
 
+        [Fact]
+        public void CalculateTask_AfterAPositionMoved_CalculatesTheSampleThatNowStandsThere()
+        {
+            DeviceTaskManager.CalculateTask(null, task);
+            var second = measured.DeviceTaskMethodicPositions.Single(o => o.PositionNum == 2);
+            second.PositionNum = 5;
+            second.Save();
+            var moved = notMeasured.DeviceTaskMethodicPositions.Single();
+            moved.PositionNum = 2;
+            moved.Save();
+            DeviceTaskManager.SetSourceResultsDirty(task);
+
+            var contexts = DeviceTaskManager.CalculateTask(null, task);
+
+            Assert.Equal(moved.Sample.DisplayingFullId, contexts[notMeasured].RunInfo.Points.Single().Name);
+            Assert.Equal(MethodicState.PartiallyExecuted, Reload(measured).Status);
+        }
+
         private static DeviceTaskMethodic Reload(DeviceTaskMethodic methodic)
         {
             long id = methodic.Id;

@@ -94,7 +94,8 @@ namespace DeviceHighDriverLib.Helpers
 
         /// <summary>
         /// Calculates the task methodics whose results are marked dirty or missing: each placed
-        /// position's curves per channel. Stores the sample results, writes each calculated run
+        /// position's curves per channel, from the measured data copied for the task's current
+        /// positions. Stores the sample results, writes each calculated run
         /// to the results folder and sets the methodics' and the task's statuses. Returns the
         /// calculated methodics with their results.
         /// </summary>
@@ -102,8 +103,7 @@ namespace DeviceHighDriverLib.Helpers
         {
             _lastTaskId = task.Id;
             var contexts = new Dictionary<DeviceTaskMethodic, ResultContext>();
-            if (task.IsSourceDataDirty || !File.Exists(GetSourceFilePath(task)))
-                UpdateSavedTaskFiles(deviceModel, task);
+            UpdateSavedTaskFiles(deviceModel, task);
             RunInfo source = File.Exists(GetSourceFilePath(task)) ? RunInfo.Load(GetSourceFilePath(task)) : new RunInfo();
 
             var methodics = task.DeviceTaskMethodics;

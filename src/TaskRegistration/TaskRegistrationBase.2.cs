@@ -209,7 +209,8 @@ namespace DeviceHighDriverLib.TaskRegistration {
 
                 var posQuery = new Select(provider).From<DeviceTaskMethodicPosition>()
                     .Where(DeviceTaskMethodicPositionsTable.IdTaskMethodicColumn).In(tasks);
-                var positions = posQuery.ExecuteTypedList<DeviceTaskMethodicPosition>();
+                // In the order they were stored, so each run below is one placement.
+                var positions = posQuery.ExecuteTypedList<DeviceTaskMethodicPosition>().OrderBy(o => o.Id).ToList();
 
                 var sampleIds = positions.Where(o => o.IdSample.HasValue).Select(o => o.IdSample)
                     .Distinct().ToList();

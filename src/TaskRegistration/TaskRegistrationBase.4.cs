@@ -76,20 +76,25 @@ namespace DeviceHighDriverLib.TaskRegistration
                         noDeletedSamples.ToString()));
                 deletedPositions = deletedPositions.Except(noDeletedPositions).ToArray();
             }
-            long[] samPosIds = deletedPositions.Select(o => o.Id).ToArray();
+            long[] samPosIds = deletedPositions.SelectMany(o => o.Positions).Select(o => o.Id).ToArray();
             // Each pair is a sample id and its task methodic id. IdSample.Value assumes every
             // remaining position has a sample id set.
             var samplePositions = deletedPositions.Select(o => new Pair<long, long>(o.DeviceTaskMethodicPosition.IdSample.Value, o.DeviceTaskMethodicPosition.IdTaskMethodic)).ToArray();
-            var deletedSampleIds =
+            // Enumerated once, since each enumeration runs the deletes; with no position nothing
+            // is deleted.
+            var deletedSampleIds = deletedPositions.Length == 0 ? new List<long>() :
                 DataBaseHelper.DeleteOrderOnPositionsAndCheckSamples(samPosIds,
-                                                                     samplePositions);
+                                                                     samplePositions).ToList();
 
             // Удаление пробирок
 
 
-            // The helper yields the samples that still stand on other positions; only the others
-            // are deleted.
-            var deletedSampleEntity = deletedPositions.Select(o => o.DeviceTaskMethodicPosition.Sample).Where(o => !deletedSampleIds.Contains(o.Id)).ToArray();
+            // The helper yields the samples that still stand on other stored positions; a sample
+            // that stands on another position on the screen is kept too; only the others are
+            // deleted.
+            var otherPositions = MethodicsPositions.Except(deletedPositions).ToArray();
+            var deletedSampleEntity = deletedPositions.Select(o => o.DeviceTaskMethodicPosition.Sample)
+                .Where(o => !deletedSampleIds.Contains(o.Id) && !otherPositions.Any(p => p.IdSample == o.Id)).ToArray();
             foreach (var sample in deletedSampleEntity)
             {
                 sample.Delete();

@@ -384,13 +384,11 @@ namespace DeviceHighDriverLib.TaskRegistration
             }
             else
             {
-              // Shrinking the unit: positions are stored in order from 1 up to Capacity, so index
-              // value.Capacity is always the first surplus slot. Each pass removes it and the next
-              // surplus slot shifts into that index. Example: going from 96 to 48 runs 48 passes,
-              // each removing MethodicsPositions[48].
-              for (int i = value.Capacity; i < selectedUnit.Capacity; i++)
+              // Shrinking the unit removes the positions numbered above the new capacity; a
+              // position of several tubes makes the list shorter than the capacity, so they are
+              // found by number. Example: going from 96 to 48 removes positions 49 through 96.
+              foreach (var posToRemove in MethodicsPositions.Where(o => o.DeviceTaskMethodicPosition.PositionNum > value.Capacity).ToList())
               {
-                var posToRemove = MethodicsPositions[value.Capacity];
                 if (posToRemove.Task != null)
                 {
                   CleanPosition(posToRemove);
@@ -917,7 +915,7 @@ namespace DeviceHighDriverLib.TaskRegistration
 
     public ObjectRelayCommand RunTaskCommand
     {
-      get { return new ObjectRelayCommand(o => RunDeviceTask(), o => CanRunTask && CanRun()); }
+      get { return new ObjectRelayCommand(o => RunDeviceTask(), o => CanRunTask && CanRun() && CanSave()); }
     }
 
     public ObjectRelayCommand RecalculateTaskCommand
@@ -932,7 +930,7 @@ namespace DeviceHighDriverLib.TaskRegistration
 
     public ObjectRelayCommand EditSerieCommand
     {
-      get { return new ObjectRelayCommand(o => EditSerie(), o => CanEditSerie()); }
+      get { return new ObjectRelayCommand(o => EditSerie(), o => CanEditSerie() && CanRegisterNewSerie()); }
     }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DataAccess.Entities;
 using DeviceDriverLib;
 
@@ -23,6 +24,17 @@ namespace DeviceHighDriverLib.TaskRegistration.PlateSupport
                 base.SelectedUnit = value;
                 SetPlateIndexes();
             }
+        }
+
+        /// <summary>
+        /// The captured position's first tube may change when its tubes are re-sorted, after the
+        /// last collection change, so the cells are set again.
+        /// </summary>
+        protected override Position CapturePositions(IList<Position> positions, TaskMethodic taskMethodic, Sample sample, ReagentRepeat reagentRepeat, bool onInit)
+        {
+            var position = base.CapturePositions(positions, taskMethodic, sample, reagentRepeat, onInit);
+            SetPlateIndexes();
+            return position;
         }
 
         /// <summary>
