@@ -95,9 +95,9 @@ namespace DeviceHighDriverLib.Helpers
         /// <summary>
         /// Calculates the task methodics whose results are marked dirty or missing: each placed
         /// position's curves per channel, from the measured data copied for the task's current
-        /// positions. Stores the sample results, writes each calculated run
-        /// to the results folder and sets the methodics' and the task's statuses. Returns the
-        /// calculated methodics with their results.
+        /// positions. Stores the sample results, writes each calculated run to the results folder
+        /// and sets the methodics' and the task's statuses. Returns the calculated methodics with
+        /// their results.
         /// </summary>
         public static Dictionary<DeviceTaskMethodic, ResultContext> CalculateTask(IRotorDeviceModel deviceModel, DeviceTask task)
         {

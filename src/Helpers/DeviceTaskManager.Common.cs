@@ -22,7 +22,8 @@ namespace DeviceHighDriverLib.Helpers
         public static event Action NeedRefreshTaskList = () => { };
 
         /// <summary>
-        /// Raised when a task has been saved, new or not: the registration screen raises it on every save.
+        /// Raised when a task has been saved, new or not: the registration screen raises it on
+        /// every save.
         /// </summary>
         public static event Action<DeviceTask> TaskSaved = t => { };
 

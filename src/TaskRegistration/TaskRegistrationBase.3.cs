@@ -329,6 +329,8 @@ namespace DeviceHighDriverLib.TaskRegistration
 					{
 						t.Sample = sample;
 					}
+					// Remembers the identifier, which the rename check and its cancel read.
+					model.SetSample(sample);
 
 					// Backgrounds are compared as strings; the sample background replaces the
 					// methodic colour only.
