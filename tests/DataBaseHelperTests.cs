@@ -51,6 +51,11 @@ namespace DeviceHighDriverLib.Tests
             Assert.False(Exists(order1) || Exists(order2) || Exists(result) || Exists(resultSet));
             Assert.False(Exists(position1) || Exists(position2) || Exists(value));
             Assert.True(Exists(otherOrder) && Exists(otherPosition) && Exists(otherValue));
+
+            // Positions that hold no sample come with no pairs.
+            var emptyPosition = Saved(new DeviceTaskMethodicPosition { IdTaskMethodic = methodic.Id });
+            Assert.Empty(DataBaseHelper.DeleteOrderOnPositionsAndCheckSamples(new[] { emptyPosition.Id }, new Pair<long, long>[0]));
+            Assert.False(Exists(emptyPosition));
         }
 
         [Fact]

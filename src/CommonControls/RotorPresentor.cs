@@ -108,7 +108,7 @@ namespace DeviceHighDriverLib.CommonControls
             PositionGroupInfoTemplateProperty = DependencyProperty.Register("PositionGroupInfoTemplate",
                 typeof(DataTemplate),
                 typeof(RotorPresentor),
-                new PropertyMetadata(new PropertyChangedCallback(OnPositionTemplateChanged)));
+                new PropertyMetadata(new PropertyChangedCallback(OnPositionGroupInfoTemplateChanged)));
 
             // Регистрация свойства, отвечающего за угол поворота ротора
             RotorRotateAngleProperty = DependencyProperty.Register("RotorRotateAngle",
@@ -281,7 +281,8 @@ namespace DeviceHighDriverLib.CommonControls
         /// <summary>
         /// Every position element is discarded and recreated from the template whenever the source
         /// or the template changes. Template roots that are not FrameworkElements are skipped, so
-        /// the position count can be lower than the item count.
+        /// the position count can be lower than the item count. The groups are rebuilt afterwards,
+        /// since their label angles depend on the position count.
         /// </summary>
         private void InvalidateRotorPositions()
         {
@@ -306,6 +307,7 @@ namespace DeviceHighDriverLib.CommonControls
                     }
                 }
             }
+            InvalidateRotorGroups();
         }
 
         private void OnPositionTemplateChanged(DependencyPropertyChangedEventArgs e)
@@ -345,14 +347,15 @@ namespace DeviceHighDriverLib.CommonControls
         }
 
         /// <summary>
-        /// Groups are rebuilt only when the PositionGroups property itself is assigned. Adding
-        /// items to the same collection does not trigger this, because no CollectionChanged handler
-        /// is attached. Nothing is built unless both the collection and PositionGroupInfoTemplate
-        /// are set.
+        /// Groups are rebuilt when the PositionGroups property itself, the info template or the
+        /// positions change. Adding items to the same collection does not trigger this, because no
+        /// CollectionChanged handler is attached. Nothing is built unless both the collection and
+        /// PositionGroupInfoTemplate are set.
         /// </summary>
         private void InvalidateRotorGroups()
         {
             cnvsInfo.Children.Clear();
+            cnvsGroups.Children.Clear();
             groupControllers.Clear();
 
             ObservableCollection<RotorPositionGroup> pg_ItemSource = (ObservableCollection<RotorPositionGroup>)GetValue(PositionGroupsProperty);
@@ -375,7 +378,7 @@ namespace DeviceHighDriverLib.CommonControls
                             // The label is placed at the middle position of the group. For
                             // example, with 40 positions and a group from 4 to 6, the angle is π -
                             // 5·(2π/40) = π - π/4. The angle uses pnlRotor.Children.Count, so
-                            // positions must already be loaded when groups are built.
+                            // the groups are built again whenever the positions are.
                             RadialCanvas.SetAngle(pg_cont.GroupElement, Math.PI - (item.StartGroupPositionNumber + item.EndGroupPositionNumber) / 2.0 * (2.0 * Math.PI / pnlRotor.Children.Count));
                             cnvsInfo.Children.Add(pg_cont.GroupElement);
                         }
@@ -479,6 +482,7 @@ namespace DeviceHighDriverLib.CommonControls
 
         private void OnPositionGroupInfoTemplateChanged(DependencyPropertyChangedEventArgs e)
         {
+            InvalidateRotorGroups();
         }
 
         private void OnFixRadiusChanged(DependencyPropertyChangedEventArgs e)

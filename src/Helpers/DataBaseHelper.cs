@@ -40,14 +40,19 @@ namespace DeviceHighDriverLib.Helpers
                 .From<SampleResult>()
                 .Where(db.SampleResultsDef.IdOrder).In(sampleOrderIdQuery);
             // Result sets go first because they are found through the results of those orders.
+            // Without pairs the row-value filters would be an empty IN list, so the deletes that
+            // use them are skipped.
+            if (ids.Length > 0)
             new SubSonic.Query.Delete<SampleResultSet>(p)
                 .Where(db.SampleResultSetsDef.IdResult).In(sampleResultIdQuery)
                 .Execute();
+            if (ids.Length > 0)
             new SubSonic.Query.Delete<SampleResult>(p)
                 .Where(db.SampleResultsDef.IdOrder).In(sampleOrderIdQuery)
                 .Execute();
             // Orders are removed only now, once nothing still looks them up through
             // sampleOrderIdQuery.
+            if (ids.Length > 0)
             new SubSonic.Query.SqlQuery(p, sqlDelete).Execute();
             if (positionIds.Count() > 0)
             new SubSonic.Query.Delete<DeviceTaskMethodicPosition>(p)
@@ -59,6 +64,7 @@ namespace DeviceHighDriverLib.Helpers
                 ResultFunctionParameterValuesTable.IdSampleColumn, 
                 ResultFunctionParameterValuesTable.IdDeviceTaskMethodicColumn, 
                 string.Join(",", orderIds.Select(o => String.Format("({0},{1})", o.First, o.Second)).ToArray()));
+            if (ids.Length > 0)
             new SubSonic.Query.SqlQuery(p, sqlDeletePV).Execute();
 
             // With no pairs there are no samples to check, so nothing is yielded.

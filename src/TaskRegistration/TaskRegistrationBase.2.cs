@@ -329,6 +329,7 @@ namespace DeviceHighDriverLib.TaskRegistration {
         /// skip the check and stay None.
         /// </summary>
         private void SaveAndClose() {
+            bool isCreated;
             try {
                 ProgressBarDialog.Show();
 
@@ -336,7 +337,7 @@ namespace DeviceHighDriverLib.TaskRegistration {
                 if (Task.CanBeCalculated)
                     changedData = IsAnyDataChanged();
 
-                Task.IsNew();
+                isCreated = Task.IsNew();
                 Save();
 
                 switch (changedData) {
@@ -356,13 +357,16 @@ namespace DeviceHighDriverLib.TaskRegistration {
                 ProgressBarDialog.Hide();
             }
             MessageDialog.ShowInfo(TaskRegistrationBaseRes.DeviceTaskSuccessfullySaved);
+            Close(isCreated);
         }
 
         /// <summary>
         /// The task list refresh is raised a second time after closing, whatever the value of
-        /// need2refreshSamples. RaiseTaskSaved fires only for newly created tasks.
+        /// need2refreshSamples. RaiseTaskSaved fires only for newly created tasks. A close deferred by
+        /// RunDeviceTask is removed, so it cannot run again.
         /// </summary>
         private void Close(bool isCreated) {
+            DeviceModel.CloseTaskEditor -= closeTaskEditorHandler;
             EntitySaved();
             if (need2refreshSamples)
                 DeviceTaskManager.RaiseNeedRefreshTaskList();

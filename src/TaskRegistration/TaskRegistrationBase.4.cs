@@ -382,11 +382,11 @@ namespace DeviceHighDriverLib.TaskRegistration
                 {
                     // A gap in numbering breaks the run: the collected positions are dropped and a
                     // new run starts from this one. For example, with 3 points and numbers 4, 5,
-                    // 7, 8, 9, the run 4, 5 is dropped at 7 and 7, 8, 9 is returned.
+                    // 7, 8, 9, the run 4, 5 is dropped at 7 and 7, 8, 9 is returned. The new run is
+                    // checked from its second position on, so 4, 5, 7, 9, 10, 11 gives 9, 10, 11.
                     if (nextPosNum - posNum != 1)
                     {
                         findPositions.Clear();
-                        first = true;
                     }
                 }
                 findPositions.Add(next);

@@ -376,6 +376,8 @@ namespace DeviceHighDriverLib.TaskRegistration
         #endregion
         #region Public methods
 
+        private Action closeTaskEditorHandler;
+
         public void RunDeviceTask()
         {
             if (!CheckIfCanRunTask()) return;
@@ -390,8 +392,13 @@ namespace DeviceHighDriverLib.TaskRegistration
             else
             {
                 // If the editor is not closed now, closing is deferred until the device model
-                // raises CloseTaskEditor.
-                DeviceModel.CloseTaskEditor += () => {Close(isCreated);};
+                // raises CloseTaskEditor. The handler is added once, with the flag of the first
+                // run, and Close removes it.
+                if (closeTaskEditorHandler == null)
+                {
+                    closeTaskEditorHandler = () => {Close(isCreated);};
+                    DeviceModel.CloseTaskEditor += closeTaskEditorHandler;
+                }
             }
             
         }

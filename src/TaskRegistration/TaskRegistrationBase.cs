@@ -691,9 +691,9 @@ namespace DeviceHighDriverLib.TaskRegistration
           return null;
         }
         List<ReagentSerie> res = SelectedTaskMethodic.DeviceTaskMethodic.Methodic.ReagentSeries.Where(o => o.Status != ReagentSerie.OutOfDate && o.Status != ReagentSerie.ForInnerUseOnly).ToList();
-        // For a saved task, the methodic's last used serie is added even if it is out of date or
+        // For a saved task, the task methodic's own serie is added even if it is out of date or
         // for inner use only. This keeps the serie already stored on the task present in the list.
-        if (!Task.IsNew()) { if (!res.Contains(selectedTaskMethodic.DeviceTaskMethodic.Methodic.LastUsedSerie)) { res.Add(selectedTaskMethodic.DeviceTaskMethodic.Methodic.LastUsedSerie); } }
+        if (!Task.IsNew()) { if (selectedTaskMethodic.DeviceTaskMethodic.Serie != null && !res.Contains(selectedTaskMethodic.DeviceTaskMethodic.Serie)) { res.Add(selectedTaskMethodic.DeviceTaskMethodic.Serie); } }
         return res;
       }
 
@@ -724,10 +724,11 @@ namespace DeviceHighDriverLib.TaskRegistration
           // This setter requires a selected methodic; with none it throws before any check runs.
           long selectedIdMethodic = SelectedTaskMethodic.DeviceTaskMethodic.IdMethodic;
           IEnumerable<Biomaterial> resultBiomaterials = GetMethodicBiomaterials(selectedIdMethodic);
+          bool isNewSample = value.IsNew();
           // A new sample gets the first biomaterial allowed for the methodic, so the methodic must
           // have at least one; First() throws on an empty list. An existing sample is rejected
           // unless its biomaterial is in that list.
-          if (value.IsNew())
+          if (isNewSample)
           {
             need2refreshSamples = true;
             value.IdBiomaterial = resultBiomaterials.First().Id;
@@ -753,9 +754,11 @@ namespace DeviceHighDriverLib.TaskRegistration
           if (!MethodicsPositions.Where(o => o.DeviceTaskMethodicPosition.IdSample == value.Id).Any(o => o.Task.DeviceTaskMethodic.IdMethodic == selectedIdMethodic))
           {
             //Проверяем, есть ли такой заказ
+            SampleOrder newOrder = null;
             if (!SampleOrder.Exists(o => o.IdSample == value.Id && o.IdMethodic == selectedIdMethodic))
             {
-              new SampleOrder { IdSample = value.Id, IdMethodic = selectedIdMethodic }.Save();
+              newOrder = new SampleOrder { IdSample = value.Id, IdMethodic = selectedIdMethodic };
+              newOrder.Save();
             }
 
             SelectedSamples.Clear();
@@ -768,13 +771,14 @@ namespace DeviceHighDriverLib.TaskRegistration
             {
               res = PlaceSamples();
             }
-            // When placement fails or no free position exists, the sample is deleted from the
-            // database. This includes a sample that existed before and was only picked here, not
-            // just newly created ones. The SampleOrder saved above is left in place.
+            // When placement fails or no free position exists, the SampleOrder saved above and a
+            // sample created here are deleted from the database. A sample that existed before and
+            // was only picked here stays.
             if (!res)
             {
-              //Если задача не создалась - удаляем пробирку из базы
-              value.Delete();
+              //Если задача не создалась - удаляем заказ и созданную пробирку из базы
+              if (newOrder != null) newOrder.Delete();
+              if (isNewSample) value.Delete();
               MessageDialog.ShowInfo(TaskRegistrationBaseRes.CannotPlaceSampleMessage, TaskRegistrationBaseRes.WarningWord);
             }
             MethodicSamples.Refresh();

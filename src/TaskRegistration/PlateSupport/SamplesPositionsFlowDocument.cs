@@ -165,9 +165,12 @@ namespace DeviceHighDriverLib.TaskRegistration.PlateSupport
 
         private Border getPosBorder(Grid grid, DeviceTaskMethodicPosition pos)
         {
-            // Single throws unless exactly one Border sits at the shifted cell. Row 0 and column 0
-            // hold the headers and are never matched for non-negative indices.
-            return grid.Children.OfType<Border>().Single(o => Grid.GetRow(o) == pos.RowIndex + 1 && Grid.GetColumn(o) == pos.ColumnIndex + 1);
+            // The cell is found where Fill placed it: shifted by one, or for a negative ColumnIndex
+            // in the last column at row RowIndex. Only position cells hold a StackPanel, so a header
+            // in the same cell is never matched.
+            var row = pos.ColumnIndex < 0 ? pos.RowIndex : pos.RowIndex + 1;
+            var column = pos.ColumnIndex < 0 ? Data.SelectedUnit.ColumnCount : pos.ColumnIndex + 1;
+            return grid.Children.OfType<Border>().Single(o => o.Child is StackPanel && Grid.GetRow(o) == row && Grid.GetColumn(o) == column);
         }
 
         private UIElement AddBorder(UIElement element)
