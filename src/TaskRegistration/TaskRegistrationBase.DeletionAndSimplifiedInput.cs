@@ -24,18 +24,6 @@ using Utilities.MVVM;
 using System.Windows.Input;
 using Wintellect.PowerCollections;
 using System.Data;
-using DataAccess.Providers;
-using System.Windows;
-using System.Windows.Controls;
-using DataAccess.Entities;
-using DataAccess.Enums;
-using DataAccess.Providers;
-using DeviceDriverLib;
-using Utilities.MVVM;
-using System.Windows.Input;
-using ControlLibrary.Popups.MessageBox;
-using MethodicDescriptionLib;
-using DeviceHighDriverLib.Helpers;
 
 #endregion
 
@@ -550,7 +538,7 @@ namespace DeviceHighDriverLib.TaskRegistration
             E_ReagentType? type, E_ReagentConstraint status)
         {
             IEnumerable<Reagent> all;
-            IEnumerable<Reagent> theie;
+            IEnumerable<Reagent> placed;
 
             if (type.HasValue)
             {
@@ -558,18 +546,18 @@ namespace DeviceHighDriverLib.TaskRegistration
                 // through ReagentRepeat. Except compares reagent objects, so placement is matched
                 // by object equality, and duplicates are removed from the result.
                 all = reagents.Where(o => o.RequireConstraint == (int)status && o.Type == (int)(type.Value));
-                theie = MethodicsPositions.Where(o => o.Task == taskMethodic && o.DeviceTaskMethodicPosition.ReagentRepeat != null && 
+                placed = MethodicsPositions.Where(o => o.Task == taskMethodic && o.DeviceTaskMethodicPosition.ReagentRepeat != null && 
                     o.DeviceTaskMethodicPosition.ReagentRepeat.Reagent.Type == (int)(type.Value) &&
                     o.DeviceTaskMethodicPosition.ReagentRepeat.Reagent.RequireConstraint == (int)status).Select(o => o.DeviceTaskMethodicPosition.ReagentRepeat.Reagent);
             }
             else
             {
                 all = reagents.Where(o => o.RequireConstraint == (int)status);
-                theie = MethodicsPositions.Where(o => o.Task == taskMethodic && o.DeviceTaskMethodicPosition.ReagentRepeat != null && 
+                placed = MethodicsPositions.Where(o => o.Task == taskMethodic && o.DeviceTaskMethodicPosition.ReagentRepeat != null && 
                     o.DeviceTaskMethodicPosition.ReagentRepeat.Reagent != null && o.DeviceTaskMethodicPosition.ReagentRepeat.Reagent.RequireConstraint == (int)status).Select(o => o.DeviceTaskMethodicPosition.ReagentRepeat.Reagent);
             }
 
-            return all.Except(theie);
+            return all.Except(placed);
         }
 
         protected void SelectColorsIfNeeded(TaskMethodic methodic)

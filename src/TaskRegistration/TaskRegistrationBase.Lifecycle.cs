@@ -21,8 +21,6 @@ using Utilities.DataVirtualization;
 using Utilities.MVVM;
 using DeviceHighDriverLib.CommonControls;
 using DeviceHighDriverLib.Helpers;
-using System.Collections.Generic;
-using System.Linq;
 
 #endregion
 
@@ -95,7 +93,7 @@ namespace DeviceHighDriverLib.TaskRegistration {
         /// step. Without a task it is always shown.
         /// </summary>
         public bool IsSaveBtnVisible {
-            get { return Task != null ? (Task.Status != 4 && (Task.Status != 1 && Task.Status != 2)) && IsPositionRegistrationStep : true; }
+            get { return Task != null ? (Task.Status != 4 && (Task.Status != DeviceTaskStates.Processing && Task.Status != 2)) && IsPositionRegistrationStep : true; }
         }
 
         #endregion
@@ -185,7 +183,7 @@ namespace DeviceHighDriverLib.TaskRegistration {
             methodicsList = new ObservableCollection<TaskMethodic>();
 
             var converter = new ColorConverter();
-            var tasks = new List<long>();
+            var taskMethodicIds = new List<long>();
             foreach (DeviceTaskMethodic tm in Task.DeviceTaskMethodics) {
                 var color = colorList.ReserveBackground(new SolidColorBrush((Color)converter.ConvertFrom(tm.Color)));
                 var item = new TaskMethodic(tm) {
@@ -199,16 +197,16 @@ namespace DeviceHighDriverLib.TaskRegistration {
                     tm.Serie = tm.Methodic.LastUsedSerie;
 
                 methodicsList.Add(item);
-                tasks.Add(tm.Id);
+                taskMethodicIds.Add(tm.Id);
             }
 
             // With no methodics there are no positions to load. The two lookup queries are also
             // skipped when there are no ids, so an empty IN list is never sent.
-            if (tasks.Count > 0) {
+            if (taskMethodicIds.Count > 0) {
                 var provider = new DataAccess.Entities.ROTOR_DB_dboDB().Provider;
 
                 var posQuery = new Select(provider).From<DeviceTaskMethodicPosition>()
-                    .Where(DeviceTaskMethodicPositionsTable.IdTaskMethodicColumn).In(tasks);
+                    .Where(DeviceTaskMethodicPositionsTable.IdTaskMethodicColumn).In(taskMethodicIds);
                 // In the order they were stored, so each run below is one placement.
                 var positions = posQuery.ExecuteTypedList<DeviceTaskMethodicPosition>().OrderBy(o => o.Id).ToList();
 
@@ -241,16 +239,14 @@ namespace DeviceHighDriverLib.TaskRegistration {
                         var taskPositions = new List<Position>();
                         DeviceTaskMethodicPosition someTaskPosition = null;
 
-                        TaskMethodic localMethodic = methodic;
                         foreach (DeviceTaskMethodicPosition position in
-                            positions.Where(o => o.IdTaskMethodic == localMethodic.DeviceTaskMethodic.Id)) {
+                            positions.Where(o => o.IdTaskMethodic == methodic.DeviceTaskMethodic.Id)) {
 
                             if (someTaskPosition == null)
                                 someTaskPosition = position;
 
-                            DeviceTaskMethodicPosition localPosition = position;
                             var posData = MethodicsPositions.FirstOrDefault(o => 
-                                o.DeviceTaskMethodicPosition.PositionNum == localPosition.PositionNum);
+                                o.DeviceTaskMethodicPosition.PositionNum == position.PositionNum);
 
                             // Positions with no matching slot in MethodicsPositions are skipped.
                             // Such a run may then never reach mixCount and is not captured.
@@ -264,13 +260,12 @@ namespace DeviceHighDriverLib.TaskRegistration {
                             }
 
                             if (taskPositions.Count == mixCount) {
-                                DeviceTaskMethodicPosition otherPosition = someTaskPosition;
                                 if (someTaskPosition.IdSample.HasValue) {
                                     CapturePositions(taskPositions, methodic,
-                                        samples.FirstOrDefault(o => o.Id == otherPosition.IdSample), null, true);
+                                        samples.FirstOrDefault(o => o.Id == someTaskPosition.IdSample), null, true);
                                 } else if (someTaskPosition.IdReagentRepeat.HasValue) {
                                     CapturePositions(taskPositions, methodic, null,
-                                        reagents.FirstOrDefault(o => o.Id == otherPosition.IdReagentRepeat), true);
+                                        reagents.FirstOrDefault(o => o.Id == someTaskPosition.IdReagentRepeat), true);
                                 } else {
                                     CapturePositions(taskPositions, methodic, null, null, true);
                                 }
@@ -287,12 +282,12 @@ namespace DeviceHighDriverLib.TaskRegistration {
             // Adds group methodics that are neither archived, deleted nor already in the task, so
             // they can still be placed while editing.
             if (SelectedGroup != null) {
-                var toRemove = SelectedGroup.Methodics
+                var missingMethodics = SelectedGroup.Methodics
                     .Where(o => o.Status != MethodicState.Archived && o.Status != MethodicState.Deleted)
                     .ToList()
                     .Except(methodicsList.Select(o => o.DeviceTaskMethodic.Methodic));
 
-                foreach (Methodic methodic in toRemove) {
+                foreach (Methodic methodic in missingMethodics) {
                     var item = new TaskMethodic(methodic) { DeviceTaskMethodic = { Serie = methodic.LastUsedSerie } };
                     methodicsList.Add(item);
                 }
@@ -335,7 +330,7 @@ namespace DeviceHighDriverLib.TaskRegistration {
 
                 ChangedDataType changedData = ChangedDataType.None;
                 if (Task.CanBeCalculated)
-                    changedData = IsAnyDataChanged();
+                    changedData = GetChangedDataType();
 
                 isCreated = Task.IsNew();
                 Save();
@@ -402,12 +397,12 @@ namespace DeviceHighDriverLib.TaskRegistration {
         /// difference returns General at once. Only a colour difference across all positions
         /// returns Color, and no difference returns None.
         /// </summary>
-        private ChangedDataType IsAnyDataChanged() {
-            var positionsToProcess = Task.DeviceTaskMethodics.ToList();
+        private ChangedDataType GetChangedDataType() {
+            var taskMethodics = Task.DeviceTaskMethodics.ToList();
 
             // Holds a per-methodic copy of the stored positions. Matched entries are removed from
             // it, so entries left over at the end mean a position was cleared or moved.
-            var taskDict = positionsToProcess.ToDictionary(taskMethodic => taskMethodic,
+            var taskDict = taskMethodics.ToDictionary(taskMethodic => taskMethodic,
                     taskMethodic => taskMethodic.DeviceTaskMethodicPositions.ToList());
 
             bool onlyColorChanged = false;
@@ -424,7 +419,7 @@ namespace DeviceHighDriverLib.TaskRegistration {
                 // First() assumes that any methodic found in the dictionary also has a matching Id
                 // in the task list. Both structures are built from the same
                 // Task.DeviceTaskMethodics.
-                if (positionData.Task.DeviceTaskMethodic.IdSerie != positionsToProcess
+                if (positionData.Task.DeviceTaskMethodic.IdSerie != taskMethodics
                     .First(o => o.Id == positionData.Task.DeviceTaskMethodic.Id)
                     .IdSerie) {
                     return ChangedDataType.General;
@@ -432,8 +427,7 @@ namespace DeviceHighDriverLib.TaskRegistration {
 
                 List<DeviceTaskMethodicPosition> taskMethodicPositions = taskDict[positionData.Task.DeviceTaskMethodic];
                 foreach (var position in positionData.Positions) {
-                    DeviceTaskMethodicPosition taskMethodicPosition = position;
-                    var someTaskMethodicPosition = taskMethodicPositions.FirstOrDefault(o => o.PositionNum == taskMethodicPosition.PositionNum);
+                    var someTaskMethodicPosition = taskMethodicPositions.FirstOrDefault(o => o.PositionNum == position.PositionNum);
                     if (someTaskMethodicPosition == null) {
                         return ChangedDataType.General;
                     }

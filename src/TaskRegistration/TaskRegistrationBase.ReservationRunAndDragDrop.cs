@@ -28,10 +28,10 @@ namespace DeviceHighDriverLib.TaskRegistration
         private void FreeColorsIfNeeded(TaskMethodic methodic)
         {
             // Проверить методики по ряду, если нет то удалить цвета и заново назначить
-            int fac = MethodicsPositions.Where(o => o.Task == methodic).Count();
+            int remainingPositionsCount = MethodicsPositions.Where(o => o.Task == methodic).Count();
             // Colours are freed only when no row still refers to the methodic; otherwise the rows
             // still showing it would lose their colour.
-            if (fac == 0)
+            if (remainingPositionsCount == 0)
             {
                 colorList.FreeBackground(methodic.Background);
                 methodic.SetDefaultColors();
@@ -142,7 +142,7 @@ namespace DeviceHighDriverLib.TaskRegistration
             }
 
             // Список методик на перетирке
-            List<TaskMethodic> taskMethodicsPerekk = new List<TaskMethodic>();
+            List<TaskMethodic> overwrittenTaskMethodics = new List<TaskMethodic>();
 
             // Поиск доступных ячеек
             for (int i = 0; i < busy.Count;)
@@ -186,9 +186,9 @@ namespace DeviceHighDriverLib.TaskRegistration
                             {
                                 if (position.Task != taskMethodic)
                                 {
-                                    if (!taskMethodicsPerekk.Contains(position.Task))
+                                    if (!overwrittenTaskMethodics.Contains(position.Task))
                                     {
-                                        taskMethodicsPerekk.Add(position.Task);
+                                        overwrittenTaskMethodics.Add(position.Task);
                                     }
                                 }
                             }
@@ -221,9 +221,9 @@ namespace DeviceHighDriverLib.TaskRegistration
                 }
             }
             //чтобы обновить статус реагентов ранее работавших методик
-            foreach (TaskMethodic taskMethodic1 in taskMethodicsPerekk)
+            foreach (TaskMethodic overwrittenTaskMethodic in overwrittenTaskMethodics)
             {
-                UpdateMethodicReagentsStatus(taskMethodic1);
+                UpdateMethodicReagentsStatus(overwrittenTaskMethodic);
             }
             return list;
         }
@@ -465,7 +465,7 @@ namespace DeviceHighDriverLib.TaskRegistration
             }
 
             // Обработка ситуации, когда выбрали элементы из нескольких ячеек (ситуацию обрабатывает AvailableSelect)
-            int dd = destinations.Count;
+            int destinationsCount = destinations.Count;
             bool res = true;
             foreach (Position itemPosition in sourceList)
             {
@@ -476,7 +476,7 @@ namespace DeviceHighDriverLib.TaskRegistration
                     destinations.Remove(itemPosition);
                 }
             }
-            if ((dd == sourceList.Count && destinations.Count == 0) && res)
+            if ((destinationsCount == sourceList.Count && destinations.Count == 0) && res)
             {
                 return false;
             }
@@ -521,8 +521,7 @@ namespace DeviceHighDriverLib.TaskRegistration
                     }
 
                     // Выполнить перемещение или замену
-                    Position nextPosition = GetPositionByNum(num) ?? GetPositionByNum(destChilds, num) ?? GetPositionByNum(sourcePosition.Childs, num);
-                    destPosition = nextPosition;
+                    destPosition = GetPositionByNum(num) ?? GetPositionByNum(destChilds, num) ?? GetPositionByNum(sourcePosition.Childs, num);
                     if (destPosition.Childs.Count > 0)
                     {
                         destChilds = destPosition.Childs;
@@ -536,8 +535,7 @@ namespace DeviceHighDriverLib.TaskRegistration
                 }
 
                 num++;
-                Position position2 = GetPositionByNum(num) ?? GetPositionByNum(destChilds, num) ?? GetPositionByNum(sourcePosition.Childs, num);
-                destPosition = position2;
+                destPosition = GetPositionByNum(num) ?? GetPositionByNum(destChilds, num) ?? GetPositionByNum(sourcePosition.Childs, num);
             }
 
             return true;
@@ -553,9 +551,9 @@ namespace DeviceHighDriverLib.TaskRegistration
             {
                 // The dropped items stay selected afterwards, even when the drop failed part way.
                 SelectedPositions.Clear();
-                foreach (Position i in items)
+                foreach (Position item in items)
                 {
-                    SelectedPositions.Add(i);
+                    SelectedPositions.Add(item);
                 }
             }
         }
@@ -565,11 +563,11 @@ namespace DeviceHighDriverLib.TaskRegistration
         #region Private methods
         protected void dump()
         {
-            StringBuilder strb = new StringBuilder();
+            StringBuilder positionsText = new StringBuilder();
             for (int i = 0; i < MethodicsPositions.Count; i++)
             {
-                int pn = MethodicsPositions[i].DeviceTaskMethodicPosition.PositionNum;
-                strb.Append(String.Format("{0:00}(i={1:00});", pn, i));
+                int positionNum = MethodicsPositions[i].DeviceTaskMethodicPosition.PositionNum;
+                positionsText.Append(String.Format("{0:00}(i={1:00});", positionNum, i));
             }
         }
         private bool moveIt(Position sourcePosition, Position destPosition)
@@ -661,12 +659,12 @@ namespace DeviceHighDriverLib.TaskRegistration
         /// </summary>
         protected int getNearest(int PositionNum)
         {
-            var ur = MethodicsPositions.Select(o => o.DeviceTaskMethodicPosition.PositionNum);
+            var positionNums = MethodicsPositions.Select(o => o.DeviceTaskMethodicPosition.PositionNum);
             int neighborhood = -1;
-            var ex =  from u in ur where u < PositionNum select u;
-            if (ex.Count() > 0)
+            var lowerNums =  from num in positionNums where num < PositionNum select num;
+            if (lowerNums.Count() > 0)
             {
-                neighborhood = ex.Max();
+                neighborhood = lowerNums.Max();
             }
             if (neighborhood > 0)
             {
@@ -681,10 +679,10 @@ namespace DeviceHighDriverLib.TaskRegistration
             MethodicsPositions[toIndex] = fPosition;
             MethodicsPositions[fromIndex] = tPosition;
 
-            int tIndex = tPosition.DeviceTaskMethodicPosition.PositionNum;
-            int fIndex = fPosition.DeviceTaskMethodicPosition.PositionNum;
-            tPosition.DeviceTaskMethodicPosition.PositionNum = fIndex;
-            fPosition.DeviceTaskMethodicPosition.PositionNum = tIndex;
+            int toPositionNum = tPosition.DeviceTaskMethodicPosition.PositionNum;
+            int fromPositionNum = fPosition.DeviceTaskMethodicPosition.PositionNum;
+            tPosition.DeviceTaskMethodicPosition.PositionNum = fromPositionNum;
+            fPosition.DeviceTaskMethodicPosition.PositionNum = toPositionNum;
         }
 
         protected bool IsTargetPlaceEmpty(int toIndex, Position position)

@@ -73,13 +73,13 @@ namespace DeviceHighDriverLib.TaskRegistration
 
 					// Saved positions no longer on the grid for this methodic are deleted;
 					// positions still present are updated in place by the later save loop.
-					var permanentlyChangedPositions = savedPositions.Except(currentPositions);
-					var savedOrders = savedPositions.Select(o => o.PositionNum).OrderBy(o => o).ToArray();
+					var removedPositions = savedPositions.Except(currentPositions);
+					var savedPositionNumbers = savedPositions.Select(o => o.PositionNum).OrderBy(o => o).ToArray();
 
 					// Only the sorted position numbers are compared, so moving samples between
 					// positions of equal numbers is not a change, but any added, removed or
 					// shifted number drops the user processing settings and forces recalculation.
-					if (!currentPositions.Select(o => o.PositionNum).OrderBy(o => o).ToArray().SequenceEqual(savedOrders))
+					if (!currentPositions.Select(o => o.PositionNum).OrderBy(o => o).ToArray().SequenceEqual(savedPositionNumbers))
 					{
 						//Position was changed
 						methodic.IsUseUserProcessingSettings = false;
@@ -90,7 +90,7 @@ namespace DeviceHighDriverLib.TaskRegistration
 					IEnumerable<long?> samplesToSetAsNew =
 						savedPositions.Select(o => o.IdSample).ToArray().Except(currentPositions.Select(o => o.IdSample));
 
-					foreach (var position in permanentlyChangedPositions)
+					foreach (var position in removedPositions)
 						position.Delete();
 
 					SetOrdersNew(samplesToSetAsNew, methodic.IdMethodic, methodic.Id);
@@ -158,10 +158,9 @@ namespace DeviceHighDriverLib.TaskRegistration
 				// id.
 				if (methodicsPosition.DeviceTaskMethodicPosition.IdSample != null)
 				{
-					var pos = methodicsPosition;
 					var sampleOrder =
 						SampleOrder.SingleOrDefault(
-							o => o.IdSample == pos.DeviceTaskMethodicPosition.IdSample && o.IdMethodic == pos.Task.DeviceTaskMethodic.IdMethodic);
+							o => o.IdSample == methodicsPosition.DeviceTaskMethodicPosition.IdSample && o.IdMethodic == methodicsPosition.Task.DeviceTaskMethodic.IdMethodic);
 					if (sampleOrder != null)
 					{
 						// An order moves from Wait to ConfigOrdered only while the task is still
@@ -631,10 +630,9 @@ namespace DeviceHighDriverLib.TaskRegistration
 			if (DeviceTaskMethodic.GetCalibrationTaskMethodic(SelectedTaskMethodic.DeviceTaskMethodic.IdSerie, Task.IdDevice) == null)
 			{
 				//Concentrantion constraint
-				IEnumerable<Reagent> reagentConstr =
+				reagentsToPlace.AddRange(
 					GetNotPlacedReagents(SelectedTaskMethodic, MethodicReagents, E_ReagentType.Reference,
-					                     E_ReagentConstraint.Concentration);
-				reagentsToPlace.AddRange(reagentConstr);
+					                     E_ReagentConstraint.Concentration));
 			}
 
 			// The required reagents replace the current selection so that PlaceReagents places

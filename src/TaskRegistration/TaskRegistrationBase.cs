@@ -417,8 +417,7 @@ namespace DeviceHighDriverLib.TaskRegistration
             }
             for (int i = startIdx; i <= value.Capacity; i++)
             {
-              var p = new Position(this) { DeviceTaskMethodicPosition = { PositionNum = i } };
-              MethodicsPositions.Add(p);
+              MethodicsPositions.Add(new Position(this) { DeviceTaskMethodicPosition = { PositionNum = i } });
             }
             selectedUnit = value;
             OnPropertyChanged(o => o.SelectedUnit);
@@ -507,8 +506,7 @@ namespace DeviceHighDriverLib.TaskRegistration
             {
               reagentSerie = methodic.LastUsedSerie;
             }
-            TaskMethodic t = new TaskMethodic(methodic) { DeviceTaskMethodic = { Serie = reagentSerie } };
-            methodicsList.Add(t);
+            methodicsList.Add(new TaskMethodic(methodic) { DeviceTaskMethodic = { Serie = reagentSerie } });
           }
         }
         return methodicsList;
@@ -583,8 +581,7 @@ namespace DeviceHighDriverLib.TaskRegistration
       {
         if (methodicReagents == null && SelectedTaskMethodic != null)
         {
-          IList<Reagent> r = Reagent.Find(o => o.IdMethodic == SelectedTaskMethodic.DeviceTaskMethodic.IdMethodic);
-          methodicReagents = new ObservableCollection<Reagent>(r);
+          methodicReagents = new ObservableCollection<Reagent>(Reagent.Find(o => o.IdMethodic == SelectedTaskMethodic.DeviceTaskMethodic.IdMethodic));
         }
         return methodicReagents;
       }
@@ -766,8 +763,8 @@ namespace DeviceHighDriverLib.TaskRegistration
             bool res = false;
             //Если есть свободные позиции на текущий заказ, то пытаемся создать задачу
             //Проверка необходима, чтобы не нарушать алгоритм сортировки и не помещать группу отдельно и образцы в эту же группу отдельно
-            var freeTask = MethodicsPositions.Where(o => o.Task == null || ((o.Task == SelectedTaskMethodic) && o.IsEmpty));
-            if (freeTask.Any())
+            var freePositions = MethodicsPositions.Where(o => o.Task == null || ((o.Task == SelectedTaskMethodic) && o.IsEmpty));
+            if (freePositions.Any())
             {
               res = PlaceSamples();
             }
