@@ -114,7 +114,7 @@ namespace DeviceHighDriverLib.CommonControls
             RotorRotateAngleProperty = DependencyProperty.Register("RotorRotateAngle",
                 typeof(double),
                 typeof(RotorPresentor),
-                new PropertyMetadata((double)0.0,
+                new PropertyMetadata(0.0,
                     new PropertyChangedCallback(OnRotorRotateAngleChanged),
                     new CoerceValueCallback(CoerceRotateAngle)));
 
@@ -122,21 +122,21 @@ namespace DeviceHighDriverLib.CommonControls
             RotorZoomCoefficientProperty = DependencyProperty.Register("RotorZoomCoefficient",
                 typeof(double),
                 typeof(RotorPresentor),
-                new PropertyMetadata((double)1.0,
+                new PropertyMetadata(1.0,
                     new PropertyChangedCallback(OnRotorZoomCoefficientChanged)));
 
             // Регистрация свойства, отвечающего за смещение увеличенного рисунка ротора по ноль или ширине панели, по горизонтали
             RotorZoomFixXPercentProperty = DependencyProperty.Register("RotorZoomFixXPercent",
                 typeof(double),
                 typeof(RotorPresentor),
-                new PropertyMetadata((double)50.0,
+                new PropertyMetadata(50.0,
                     new PropertyChangedCallback(OnRotorZoomFixXPercentChanged)));
 
             // Регистрация свойства, отвечающего за смещение увеличенного рисунка ротора по ноль или ширине панели, по вертикали
             RotorZoomFixYPercentProperty = DependencyProperty.Register("RotorZoomFixYPercent",
                 typeof(double),
                 typeof(RotorPresentor),
-                new PropertyMetadata((double)50.0,
+                new PropertyMetadata(50.0,
                     new PropertyChangedCallback(OnRotorZoomFixYPercentChanged)));
 
             // Регистрация свойства, отвечающего за фиксацию толщины кольца позиций ротора
@@ -199,9 +199,9 @@ namespace DeviceHighDriverLib.CommonControls
                 (ActualWidth - cnvsInfo.ActualWidth) / 100.0, RotorZoomFixYPercent *
                 (ActualHeight - cnvsInfo.ActualHeight) / 100.0);
 
-            Point pt_pnl_2 = new Point(cnvsInfo.ActualWidth / 2.0 - cnvsInfo.Radius + pt.X, cnvsInfo.ActualHeight / 2.0 - cnvsInfo.Radius + pt.Y);
-            pnlRotor.Arrange(new Rect(pt_pnl_2, new Size(2.0 * cnvsInfo.Radius, 2.0 * cnvsInfo.Radius)));
-            cnvsGroups.Arrange(new Rect(pt_pnl_2, new Size(2.0 * cnvsInfo.Radius, 2.0 * cnvsInfo.Radius)));
+            Point rotorOrigin = new Point(cnvsInfo.ActualWidth / 2.0 - cnvsInfo.Radius + pt.X, cnvsInfo.ActualHeight / 2.0 - cnvsInfo.Radius + pt.Y);
+            pnlRotor.Arrange(new Rect(rotorOrigin, new Size(2.0 * cnvsInfo.Radius, 2.0 * cnvsInfo.Radius)));
+            cnvsGroups.Arrange(new Rect(rotorOrigin, new Size(2.0 * cnvsInfo.Radius, 2.0 * cnvsInfo.Radius)));
 
             // Group outlines are recomputed on every layout pass, so they follow changes in size
             // and radius.
@@ -368,11 +368,11 @@ namespace DeviceHighDriverLib.CommonControls
                     {
                         RotorPositionGroupController pg_cont = new RotorPositionGroupController(item);
 
-                        DependencyObject itm2 = dt_ItemTemplate.LoadContent();
+                        DependencyObject infoRoot = dt_ItemTemplate.LoadContent();
 
-                        if (itm2 is FrameworkElement)
+                        if (infoRoot is FrameworkElement)
                         {
-                            pg_cont.GroupElement = (FrameworkElement)itm2;
+                            pg_cont.GroupElement = (FrameworkElement)infoRoot;
                             pg_cont.GroupElement.DataContext = item;
 
                             // The label is placed at the middle position of the group. For
@@ -467,8 +467,7 @@ namespace DeviceHighDriverLib.CommonControls
                     Point as_2_pt = new Point(center.X + pnlRotor.MaxRadius * Math.Sin(ang_1),
                         center.Y + pnlRotor.MaxRadius * Math.Cos(ang_1));
 
-                    path_fg.StartPoint = new Point(center.X + pnlRotor.MinRadius * Math.Sin(ang_1),
-                        center.Y + pnlRotor.MinRadius * Math.Cos(ang_1));
+                    path_fg.StartPoint = start_pt;
                     ((ArcSegment)path_fg.Segments[0]).Point = as_1_pt;
                     ((ArcSegment)path_fg.Segments[0]).Size = new Size(pnlRotor.MinRadius, pnlRotor.MinRadius);
                     ((ArcSegment)path_fg.Segments[0]).IsLargeArc = IsLargeArc;

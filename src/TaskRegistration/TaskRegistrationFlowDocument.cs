@@ -202,19 +202,19 @@ namespace DeviceHighDriverLib.TaskRegistration
                     // ToDictionary throws if two borders share a column in one row. Each
                     // PositionNum may appear only once across all positions. The column-0 number
                     // border is included, so it is the leftmost cell.
-                    var methodicPositions = grid.Children.OfType<Border>().Where(o => Grid.GetRow(o)  == allPositions[k].PositionNum).ToDictionary(o => Grid.GetColumn(o), o => o);
-                    foreach (var element in methodicPositions.Keys)
+                    var rowBorders = grid.Children.OfType<Border>().Where(o => Grid.GetRow(o)  == allPositions[k].PositionNum).ToDictionary(o => Grid.GetColumn(o), o => o);
+                    foreach (var column in rowBorders.Keys)
                     {
-                        var item = methodicPositions[element];
-                        double top = element == methodicPositions.Keys.Min() ? 1 : 0.2;
-                        double bottom = k == i ? 1 : 0.2;
-                        double right = element == methodicPositions.Keys.Max() ? 1 : 0;
-                        int left = (end == allPositions.Count()) && (k == (end - 1)) ? 1: 0;
+                        var border = rowBorders[column];
+                        double left = column == rowBorders.Keys.Min() ? 1 : 0.2;
+                        double top = k == i ? 1 : 0.2;
+                        double right = column == rowBorders.Keys.Max() ? 1 : 0;
+                        int bottom = (end == allPositions.Count()) && (k == (end - 1)) ? 1: 0;
                         // Thickness takes left, top, right, bottom, so the leftmost cell of each
                         // row gets a thick left edge. The first row of a group gets a thick top,
                         // the rightmost cell a thick right edge, and only the very last row of the
                         // list a thick bottom. Together these outline each group.
-                        item.BorderThickness = new Thickness(top,bottom, right, left);
+                        border.BorderThickness = new Thickness(left,top, right, bottom);
                     }
 
                 }

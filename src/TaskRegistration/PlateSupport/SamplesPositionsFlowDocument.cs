@@ -108,8 +108,8 @@ namespace DeviceHighDriverLib.TaskRegistration.PlateSupport
             // The border pass runs only after every position's cell has been added, because
             // getPosBorder looks cells up in the grid. Neighbours are searched among all positions
             // of all methodics, so group edges are drawn across methodic boundaries too.
-            var poss = Data.MethodicsPositions.SelectMany(o => o.Positions).ToArray();
-            foreach (var pos in poss)
+            var allPositions = Data.MethodicsPositions.SelectMany(o => o.Positions).ToArray();
+            foreach (var pos in allPositions)
             {
                 var existedBorder = getPosBorder(grid, pos);
                 double leftthickness = 0.2;
@@ -121,28 +121,28 @@ namespace DeviceHighDriverLib.TaskRegistration.PlateSupport
                     // SingleOrDefault throws if two positions share the same RowIndex and
                     // ColumnIndex, so each plate cell must hold at most one position. A missing
                     // neighbour yields null and counts as a group edge.
-                    var leftorigin = poss.SingleOrDefault(o => o.RowIndex == pos.RowIndex && o.ColumnIndex == pos.ColumnIndex - 1);
-                    var toporigin = poss.SingleOrDefault(o => o.RowIndex == pos.RowIndex - 1 && o.ColumnIndex == pos.ColumnIndex);
-                    var rightorigin = poss.SingleOrDefault(o => o.RowIndex == pos.RowIndex && o.ColumnIndex == pos.ColumnIndex + 1);
-                    var bottomorigin = poss.SingleOrDefault(o => o.RowIndex == pos.RowIndex + 1 && o.ColumnIndex == pos.ColumnIndex);
+                    var leftNeighbour = allPositions.SingleOrDefault(o => o.RowIndex == pos.RowIndex && o.ColumnIndex == pos.ColumnIndex - 1);
+                    var topNeighbour = allPositions.SingleOrDefault(o => o.RowIndex == pos.RowIndex - 1 && o.ColumnIndex == pos.ColumnIndex);
+                    var rightNeighbour = allPositions.SingleOrDefault(o => o.RowIndex == pos.RowIndex && o.ColumnIndex == pos.ColumnIndex + 1);
+                    var bottomNeighbour = allPositions.SingleOrDefault(o => o.RowIndex == pos.RowIndex + 1 && o.ColumnIndex == pos.ColumnIndex);
 
                     // The group key is the methodic of the bound reaction mix, or the task
                     // methodic when no mix is bound. Neighbours with a different key get a 1.0
                     // line, neighbours with the same key a 0.2 line.
-                    var posMixId = pos.ReactionMix != null ? pos.ReactionMix.IdMethodic : pos.IdTaskMethodic;
-                    if (leftorigin == null || (posMixId != (leftorigin.ReactionMix != null ? leftorigin.ReactionMix.IdMethodic : leftorigin.IdTaskMethodic)))
+                    var posMethodicId = pos.ReactionMix != null ? pos.ReactionMix.IdMethodic : pos.IdTaskMethodic;
+                    if (leftNeighbour == null || (posMethodicId != (leftNeighbour.ReactionMix != null ? leftNeighbour.ReactionMix.IdMethodic : leftNeighbour.IdTaskMethodic)))
                     {
                         leftthickness = 1;
                     }
-                    if (toporigin == null || (posMixId != (toporigin.ReactionMix != null ? toporigin.ReactionMix.IdMethodic : toporigin.IdTaskMethodic)))
+                    if (topNeighbour == null || (posMethodicId != (topNeighbour.ReactionMix != null ? topNeighbour.ReactionMix.IdMethodic : topNeighbour.IdTaskMethodic)))
                     {
                         topthickness = 1;
                     }
-                    if (rightorigin == null || (posMixId != (rightorigin.ReactionMix != null ? rightorigin.ReactionMix.IdMethodic : rightorigin.IdTaskMethodic)))
+                    if (rightNeighbour == null || (posMethodicId != (rightNeighbour.ReactionMix != null ? rightNeighbour.ReactionMix.IdMethodic : rightNeighbour.IdTaskMethodic)))
                     {
                         rightthickness = 1;
                     }
-                    if (bottomorigin == null || (posMixId != (bottomorigin.ReactionMix != null ? bottomorigin.ReactionMix.IdMethodic : bottomorigin.IdTaskMethodic)))
+                    if (bottomNeighbour == null || (posMethodicId != (bottomNeighbour.ReactionMix != null ? bottomNeighbour.ReactionMix.IdMethodic : bottomNeighbour.IdTaskMethodic)))
                     {
                         bottomthickness = 1;
                     }
