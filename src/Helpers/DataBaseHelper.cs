@@ -124,7 +124,7 @@ namespace DeviceHighDriverLib.Helpers
                                     .ExecuteReader())
             {
                 while (r.Read())
-                    repeatIds.Add((long)r.GetInt64(0));
+                    repeatIds.Add(r.GetInt64(0));
                 r.Close();
             }
 

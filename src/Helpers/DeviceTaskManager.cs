@@ -121,7 +121,7 @@ namespace DeviceHighDriverLib.Helpers
                             double[] normCurve = (double[])channel.Value.Values[ResultNames.FluorescenceValues];
                             // The raw curve is taken from sourceRunInfo at the same position and
                             // channel, while the normalized curve comes from runInfo.
-                            double[] sourceCurve = (double[])((PointInfo)sourceRunInfo.Points.First(o => o.Position == pointInfo.Position)).PointResults.Channels[channel.Key].Values[ResultNames.FluorescenceValues];
+                            double[] sourceCurve = (double[])sourceRunInfo.Points.First(o => o.Position == pointInfo.Position).PointResults.Channels[channel.Key].Values[ResultNames.FluorescenceValues];
                             if (normCurve.Length != 0)
                             {
                                 // The first value is also plotted at x = 0, so each curve starts
@@ -247,31 +247,28 @@ namespace DeviceHighDriverLib.Helpers
                 // All channels share the same dictionary instance.
                 keyValuePair.Value.ChannelGraphResultDictionary = channelResultDict;
 
-                // These names are swapped: "normalizedPoints" reads the raw SourcePoints and
-                // "rowPoints" reads NormalizedPoints. The assignments below pair them so that
-                // Source limits come from raw data.
-                var normalizedPoints =
+                var sourcePoints =
                     keyValuePair.Value.Polylines.SelectMany(o => o.SourcePoints)
                         .Select(o => o.Y).Where(o => !double.IsInfinity(o) && !double.IsNaN(o));
-                var rowPoints =
+                var normalizedPoints =
                     keyValuePair.Value.Polylines.SelectMany(o => o.NormalizedPoints)
                                        .Select(o => o.Y).Where(o => !double.IsInfinity(o) && !double.IsNaN(o));
 
                 // Infinite and NaN readings are left out of the axis range. With no finite values
                 // the range falls back to 0..0. Values are rounded to 3 decimals, e.g. 1.23456
                 // becomes 1.235.
+                var sourceMinY = sourcePoints.Count() > 0 ? Math.Round(sourcePoints.Min(), 3) : 0;
+                var sourceMaxY = sourcePoints.Count() > 0 ? Math.Round(sourcePoints.Max(), 3) : 0;
+
                 var normalizedMinY = normalizedPoints.Count() > 0 ? Math.Round(normalizedPoints.Min(), 3) : 0;
                 var normalizedMaxY = normalizedPoints.Count() > 0 ? Math.Round(normalizedPoints.Max(), 3) : 0;
 
-                var rowMinY = rowPoints.Count() > 0 ? Math.Round(rowPoints.Min(), 3) : 0;
-                var rowMaxY = rowPoints.Count() > 0 ? Math.Round(rowPoints.Max(), 3) : 0;
-
                 foreach (FluorescenseCurve pline in keyValuePair.Value.Polylines)
                 {
-                    pline.SourceMinYForChannel = normalizedMinY;   
-                    pline.SourceMaxYForChannel = normalizedMaxY;           
-                    pline.NormalizedMinYForChannel = rowMinY;
-                    pline.NormalizedMaxYForChannel = rowMaxY;                       
+                    pline.SourceMinYForChannel = sourceMinY;   
+                    pline.SourceMaxYForChannel = sourceMaxY;           
+                    pline.NormalizedMinYForChannel = normalizedMinY;
+                    pline.NormalizedMaxYForChannel = normalizedMaxY;                       
                 }
             }
 
