@@ -53,11 +53,11 @@ namespace DeviceHighDriverLib.Tests
             var free1 = Saved(new Sample { Prefix = prefix, Number = "1" });
             var free2 = Saved(new Sample { Prefix = prefix + "x", Number = "2" });
             var held = Saved(new Sample { Prefix = prefix, Number = "3" });
-            var otherMethodic = Saved(new Sample { Prefix = prefix, Number = "4" });
+            var otherMethodicSample = Saved(new Sample { Prefix = prefix, Number = "4" });
             Saved(new SampleOrder { IdSample = free1.Id, IdMethodic = methodic.Id });
             Saved(new SampleOrder { IdSample = free2.Id, IdMethodic = methodic.Id });
             Saved(new SampleOrder { IdSample = held.Id, IdMethodic = methodic.Id, IdTaskMethodic = methodic.Id + 1000 });
-            Saved(new SampleOrder { IdSample = otherMethodic.Id, IdMethodic = methodic.Id + 1000 });
+            Saved(new SampleOrder { IdSample = otherMethodicSample.Id, IdMethodic = methodic.Id + 1000 });
             var provider = new MethodicSamplesProvider { MethodicId = methodic.Id };
             var samples = new VirtualizingCollection<Sample>(provider);
 
